@@ -175,7 +175,7 @@ public class BulletSystem : MonoBehaviour
     /// </summary>
     public BulletView Spawn(string modelId, Vector2 position, Vector2 direction, float damageMultiplier = 1f)
     {
-        CMSEntity model = CMS.Get<CMSEntity>(modelId);
+        CMSEntity model = CMS.CMS.Get<CMSEntity>(modelId);
         if (model == null)
         {
             // Unknown ids return null instead of throwing; callers must null-check.

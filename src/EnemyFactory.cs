@@ -22,7 +22,7 @@ public class EnemyFactory : ViewFactoryBase<EnemyView>
     /// </summary>
     public EnemyView Create(string modelId, Vector2 position)
     {
-        var model = CMS.Get<CMSEntity>(modelId);
+        var model = CMS.CMS.Get<CMSEntity>(modelId);
         return Create(model, position);
     }
 }

@@ -51,7 +51,7 @@ public class MutatorPicker : MonoBehaviour
     private void LoadAllMutators()
     {
         _allMutators.Clear();
-        var all = CMS.GetAll<CMSEntity>()
+        var all = CMS.CMS.GetAll<CMSEntity>()
             .Where(e => e.Is<TagMutator>())
             .ToList();
         _allMutators.AddRange(all);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using CMS;
-using CMS.EntitiesService;
 
 public class PlayerShipController : MonoBehaviour
 {

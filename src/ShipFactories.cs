@@ -15,7 +15,7 @@ public class ShipFactories : ViewFactoryBase<ShipView>
     /// </summary>
     public ShipView Create()
     {
-        var state = new ShipState(CMS.Get<CMSEntity>(PlayerShip));
+        var state = new ShipState(CMS.CMS.Get<CMSEntity>(PlayerShip));
         var view = Object.Instantiate(Prefab);
         view.Initialize(state);
         return view;
@@ -23,7 +23,7 @@ public class ShipFactories : ViewFactoryBase<ShipView>
 
     public ShipView Create(string id)
     {
-        var state = new ShipState(CMS.Get<CMSEntity>(id));
+        var state = new ShipState(CMS.CMS.Get<CMSEntity>(id));
         var view = Object.Instantiate(Prefab);
         view.Initialize(state);
         return view;

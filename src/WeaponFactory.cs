@@ -18,7 +18,7 @@ public class WeaponFactory : ViewFactoryBase<WeaponView>
 
     public WeaponView Create(string modelId)
     {
-        var model = CMS.Get<CMSEntity>(modelId);
+        var model = CMS.CMS.Get<CMSEntity>(modelId);
         return Create(model);
     }
 

@@ -76,7 +76,7 @@ public class XpOrbSystem : MonoBehaviour
     public void SpawnOrb(string modelId, Vector2 position)
     {
         // An unknown model ID spawns nothing.
-        var model = CMS.Get<CMSEntity>(modelId);
+        var model = CMS.CMS.Get<CMSEntity>(modelId);
         if (model != null)
         {
             SpawnOrb(model, position);

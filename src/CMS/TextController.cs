@@ -1,0 +1,9 @@
+namespace CMS
+{
+    /// <summary>
+    /// Shared text service that G holds; nothing calls into it yet.
+    /// </summary>
+    public class TextController
+    {
+    }
+}
