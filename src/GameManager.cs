@@ -71,9 +71,9 @@ public class GameManager : MonoBehaviour
         // player's current position.
         XpOrbSystem.Instance.Initialize(xpOrbPrefab, playerView.transform, playerXp);
         BulletSystem.Instance.Initialize(
-            bulletPrefab: bulletPrefab,
-            findNearestEnemyFunc: () => FindNearestEnemy(playerView.transform.position),
-            getPlayerState: () => playerView?.State
+            prefab: bulletPrefab,
+            enemyFinder: () => FindNearestEnemy(playerView.transform.position),
+            playerFinder: () => playerView?.State
         );
 
         // === СОЗДАЁМ КОНТЕКСТ ИГРОКА ===
@@ -145,10 +145,10 @@ public class GameManager : MonoBehaviour
             if (damageable == null || !damageable.IsAlive) continue;
 
             // Находим ShipState
-            var enemyState = colliders[i].GetComponent<ShipState>();
+            var enemyState = colliders[i].GetComponent<EnemyView>()?.State;
             // Falls back to the parent when the collider sits on a child object.
             if (enemyState == null)
-                enemyState = colliders[i].GetComponentInParent<ShipState>();
+                enemyState = colliders[i].GetComponentInParent<EnemyView>()?.State;
 
             if (enemyState == null) continue;
 
@@ -181,13 +181,13 @@ public class GameManager : MonoBehaviour
     {
         if (!settingMenuOpen)
         {
-            settingMenuOpen = false;
+            settingMenuOpen = true;
             GameTimeController.Pause("SettingMenu");
             settingMenu.SetActive(true);
         }
         else
         {
-            settingMenuOpen = true;
+            settingMenuOpen = false;
             GameTimeController.Resume("SettingMenu");
             settingMenu.SetActive(false);
         }

@@ -6,9 +6,9 @@ using UnityEngine;
 public interface IAIBehaviour
 {
     /// <summary>
-    /// Execute yields a direction paired with how much it should weigh.
+    /// Execute yields a direction paired with the speed to move at along it.
     /// </summary>
     int Priority { get; }
     bool CanExecute(AIContext context);
-    (Vector2 desiredDirection, float wantedInfluence) Execute(AIContext context);
+    (Vector2 direction, float speed) Execute(AIContext context);
 }

@@ -1,11 +1,3 @@
-/// <summary>
-/// Интерфейс для конфигурации AI
-/// </summary>
-public interface IAIConfig
-{
-    void LoadFromModel(CMSEntity model);
-}
-
 public interface IAuraEffect : IMutatorEffect
 {
     float Radius { get; }

@@ -17,7 +17,7 @@ namespace Core.Base
         {
             if (this.view != null)
             {
-                Object.Destroy(this.view.gameObject);
+                UnityEngine.Object.Destroy(this.view.gameObject);
             }
         }
 
