@@ -52,6 +52,8 @@ public class Bootstrap : MonoBehaviour
 
         Instance = this;
         DontDestroyOnLoad(gameObject);
+        // Every scene load after the first (Start has run) starts the new scene's GameManager.
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => { if (_initialized) ReinitAfterSceneReload(); };
         
     }
 

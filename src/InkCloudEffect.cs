@@ -40,6 +40,12 @@ public class InkCloudEffect : ITriggerEffect, IMutatorEffect
 
     private void SpawnInkCloud(Vector2 position)
     {
+        var cloud = new GameObject("InkCloud");
+        cloud.transform.position = position;
+        cloud.transform.localScale = Vector3.one * _config.cloudSize;
+        cloud.AddComponent<SpriteRenderer>().color = _config.cloudColor;
+        Object.Destroy(cloud, _config.cloudLifetime);
+        Debug.Log($"[InkCloudEffect] ☁️ Чернильное облако в {position}");
     }
 
     public void OnDamageTaken(float damage)

@@ -43,6 +43,10 @@ public class ShieldOrb : MonoBehaviour, IDamageable
     public void TakeDamage(float damage)
     {
         if (!IsAlive) return;
+
+        IsAlive = false;
+        gameObject.SetActive(false);
+        _owner.OnShieldDestroyed();
     }
 
     /// <summary>
