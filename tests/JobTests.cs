@@ -161,15 +161,46 @@ public class JobTests
     {
         StartRun();
         Run("wait 6");
-        var target = Nearest;
-        Play(10f, () => !target.State.IsAlive);
-        Assert.False(target.State.IsAlive);
-        Assert.Contains(Object.FindObjectsOfType<XpOrbView>(), o => o.IsActive);
-
         var xp = Object.FindObjectOfType<PlayerXp>();
-        Play(30f, () => xp.Level > 1);
-        Assert.True(xp.TotalXP >= 20);
+        while (xp.Level == 1)
+        {
+            int before = xp.TotalXP;
+            var target = Nearest;
+            Play(15f, () => !target.State.IsAlive);
+            Assert.False(target.State.IsAlive);
+            // An orb dropped far away waits for the ship; one dropped close is already pulled in.
+            var orb = Object.FindObjectsOfType<XpOrbView>().Where(o => o.IsActive)
+                .OrderBy(o => Vector2.Distance(o.State.Position, target.transform.position)).FirstOrDefault();
+            if (orb != null)
+            {
+                WalkTo(() => orb.State.Position, () => orb.State.IsAttracted);
+                Run("wait 1");
+                Assert.False(orb.IsActive);
+            }
+            Assert.True(xp.TotalXP > before);
+        }
+
         Assert.Equal(2, xp.Level);
+        Assert.True(xp.TotalXP >= 20);
+    }
+
+    /// <summary>
+    /// Holds the W/A/S/D keys that lead toward the point until the condition holds.
+    /// </summary>
+    private static void WalkTo(System.Func<Vector2> point, System.Func<bool> until)
+    {
+        for (int i = 0; i < 100 && !until(); i++)
+        {
+            var d = point() - (Vector2)Ship.transform.position;
+            Input.SetKey(KeyCode.D, d.x > 0.2f);
+            Input.SetKey(KeyCode.A, d.x < -0.2f);
+            Input.SetKey(KeyCode.W, d.y > 0.2f);
+            Input.SetKey(KeyCode.S, d.y < -0.2f);
+            Fresh.Run(0.1f);
+        }
+
+        foreach (var key in new[] { KeyCode.W, KeyCode.A, KeyCode.S, KeyCode.D })
+            Input.SetKey(key, false);
     }
 
     [Fact]

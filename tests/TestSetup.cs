@@ -25,6 +25,7 @@ public static class Fresh
         // SaveManager builds its folder path once per process; a new folder needs it forgotten.
         typeof(SaveManager).GetField("savePath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(SaveManager).GetField("currentData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(SaveManager).GetField("currentSlot", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
     }
 
     /// <summary>
