@@ -50,14 +50,7 @@ public class AudioManager : MonoBehaviour
         if (clip == null)
             return;
 
-        _fadeTween?.Kill();
-        _musicFade = 1f;
-        ApplyVolumes();
-
-        musicSource.clip = clip;
-        musicSource.loop = loop;
-        musicSource.time = 0f;
-        musicSource.Play();
+        StartMusic(clip, loop, 0f, 1f);
     }
 
     /// <summary>
@@ -69,21 +62,28 @@ public class AudioManager : MonoBehaviour
         if (clip == null)
             return;
 
-        _fadeTween?.Kill();
-        _musicFade = 0f;
-        ApplyVolumes();
-
-        musicSource.clip = clip;
-        musicSource.loop = loop;
-        musicSource.time = clip.length > 0f ? time % clip.length : 0f;
-        musicSource.Play();
-
+        StartMusic(clip, loop, clip.length > 0f ? time % clip.length : 0f, 0f);
         _fadeTween = DOTween.To(() => _musicFade, x =>
             {
                 _musicFade = x;
                 ApplyVolumes();
             }, 1f, fade)
             .SetUpdate(true);
+    }
+
+    /// <summary>
+    /// Stops any fade, sets the fade factor and plays the clip from the given time.
+    /// </summary>
+    private void StartMusic(AudioClip clip, bool loop, float time, float fade)
+    {
+        _fadeTween?.Kill();
+        _musicFade = fade;
+        ApplyVolumes();
+
+        musicSource.clip = clip;
+        musicSource.loop = loop;
+        musicSource.time = time;
+        musicSource.Play();
     }
 
     public float GetCurrentMusicTime()
