@@ -138,5 +138,7 @@ public class KeepDistanceConfig : IAIConfig
             FleeSpeed = kd.fleeSpeed;
             PanicDistance = kd.panicDistance;
         }
+
+        CollisionDmg = model.Get<TagCollisionDmg>()?.collisionDmg ?? 0f;
     }
 }

@@ -133,6 +133,7 @@ public class RulesAITests
         Moves(Tick(keep, 2f, new Vector2(7f, 0f), player), Vector2.down, 2.5f);
         Moves(Tick(keep, 0.1f, new Vector2(7f, 0f), player), Vector2.up, 2.5f);
         Assert.Equal(2.25f, Tick(keep, 0.1f, new Vector2(7f, 0f), null).speed);
+        Assert.Equal(10f, Config<KeepDistanceConfig>("Keeper").CollisionDmg);
     }
 
     [Fact]
