@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 
@@ -66,6 +67,7 @@ public class BulletState
     public float Age { get; private set; }
     public float HomingTimer { get; set; }
     public ShipState CurrentTarget { get; set; }
+    public readonly HashSet<IDamageable> HitTargets = new HashSet<IDamageable>();
 
     // ========== СВОЙСТВА ДЛЯ ОТСКОКОВ ==========
     public int BouncesLeft { get; set; }

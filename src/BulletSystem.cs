@@ -283,7 +283,7 @@ public class BulletSystem : MonoBehaviour
             // Множитель урона рикошета
             if (state.BounceDamageMultiplier != 1f)
             {
-                state.ApplyBounceDamageMultiplier(state.BounceDamageMultiplier);
+                state.ApplyDamageMultiplier(state.BounceDamageMultiplier);
             }
         }
     }
@@ -381,6 +381,10 @@ public class BulletSystem : MonoBehaviour
                 {
                     // ⚠️ Пули по врагам пропускают цели типа ShipState
                     if (state.HitsEnemies && target is ShipState)
+                        continue;
+
+                    // A piercing bullet hits each target once, however many frames it overlaps it.
+                    if (!state.HitTargets.Add(target))
                         continue;
 
                     target.TakeDamage(state.Damage);

@@ -98,8 +98,8 @@ public class BulletView : MonoBehaviour
         // 탄환 상태의 글로우 색상을 MPB에 주입
         ApplyGlowColor(state.Color);
 
-        // 초기 크기 적용
-        transform.localScale = Vector3.one * state.Size;
+        // 초기 크기 적용 (3D 모델 사용 시 크기는 모델에만, UpdateVisual과 동일)
+        transform.localScale = _currentVisual == null ? Vector3.one * state.Size : Vector3.one;
     }
 
     private void ApplyGlowColor(Color color)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 using UnityEngine;
 using Xunit;
@@ -136,6 +137,40 @@ public class RulesCombatTests
         Assert.Equal(enemyHp, enemy.State.Hp.Value);
         Assert.Equal(shipHp, ship.State.Hp.Value);
         Assert.False(bullet.IsActive);
+    }
+
+    [Fact]
+    public void BulletSystem_APiercingBulletHitsATargetOnceWhileOverlappingIt_ARicochetScalesItsDamage()
+    {
+        Fresh.Content();
+        var bullets = Rig.Bullets().With("wallLayer", (LayerMask)(1 << 8));
+        var enemy = Rig.Enemy("Chaser", Vector2.zero);
+        var piercing = bullets.Spawn(Rig.Entity(new TagBulletStats { damage = 10f, speed = 0.5f }, new TagBulletPiercing { piercesLeft = 2 }, new TagHitsEnemies()), Vector2.zero, Vector2.right);
+        Fresh.Run(0.1f);
+        Assert.Equal(20f, enemy.State.Hp.Value);
+        Assert.Equal(1, piercing.State.PiercesLeft);
+        Assert.True(piercing.IsActive);
+
+        var wall = new GameObject("Wall") { layer = 8 };
+        wall.transform.position = new Vector3(0f, 5f, 0f);
+        wall.AddComponent<CircleCollider2D>().radius = 0.5f;
+        var ricochet = bullets.Spawn(Rig.EnemyBullet, new Vector2(0f, 3.5f), Vector2.up);
+        ricochet.State.SetBounceParams(1, 0.5f);
+        Fresh.Run(0.2f);
+        Assert.True(ricochet.State.Direction.y < 0f);
+        Assert.Equal(5f, ricochet.State.Damage, 4);
+    }
+
+    [Fact]
+    public void BulletView_AModelIsScaledOnceBySize()
+    {
+        Fresh.Content();
+        var bullets = Rig.Bullets();
+        var model = Rig.Prefab("Model");
+        var bullet = bullets.Spawn(Rig.Entity(new TagBulletStats { size = 2f }, new TagVisualObject { visualObject = model }), Vector2.zero, Vector2.right);
+        Host.Step(Program.FrameTime);
+        var shown = bullet.GetComponentsInChildren<Transform>().Single(t => t.name.StartsWith("Model"));
+        Assert.Equal(2f, shown.lossyScale.x, 4);
     }
 
     [Fact]
