@@ -60,8 +60,9 @@ public class CameraShakeController : MonoBehaviour
         float strength = shakeStrength * strengthMultiplier;
         float duration = shakeDuration * durationMultiplier;
 
-        // Kills the running shake so two shakes never drive the transform at once.
-        _shakeTween?.Kill();
+        // Completes the running shake, which puts the camera back at rest, so two shakes never
+        // drive the transform at once and the new one settles where the old one started.
+        _shakeTween?.Kill(true);
         // The true flag makes the shake ignore Time.timeScale, so it still plays while the game is
         // paused.
         _shakeTween = mainCamera.transform.DOShakePosition(duration, strength, shakeVibrato, shakeRandomness)
@@ -127,7 +128,7 @@ public class CameraShakeController : MonoBehaviour
     public void ResetCamera()
     {
         ResetZoom();
-        _shakeTween?.Kill();
+        _shakeTween?.Kill(true);
         _shakeTween = null;
     }
 

@@ -64,7 +64,8 @@ public class FishingRodTwitch : MonoBehaviour
         Vector3 overshootPos = targetPosition + direction * actualOvershoot;
 
         // Собираем последовательность: рывок → перелёт → возврат на цель
-        var sequence = DOTween.Sequence();
+        // Target is the transform, so the DOKill above also stops a twitch still playing
+        var sequence = DOTween.Sequence().SetTarget(transform);
         
         // 1. Рывок на цель
         sequence.Append(transform.DOMove(targetPosition, actualDuration * 0.5f)

@@ -119,9 +119,9 @@ public class XpOrbSystem : MonoBehaviour
                 }
             }
 
-            // An orb that is collected and also expired is added twice; the second Remove on the
-            // list then finds nothing.
-            if (!state.IsAlive)
+            // An orb collected in the frame it expires is already queued and is not queued again,
+            // so its view is despawned and pooled once.
+            if (!state.IsAlive && !_toRemove.Contains(view))
             {
                 _toRemove.Add(view);
             }

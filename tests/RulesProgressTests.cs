@@ -115,6 +115,14 @@ public class RulesProgressTests
         Fresh.Run(0.2f);
         Assert.Empty(Object.FindObjectsOfType<XpOrbView>());
         Assert.Equal(20, xp.TotalXP);
+
+        // Collected in the frame it expires: its view goes back to the pool once.
+        orbs.SpawnOrb(Rig.Entity(new TagXPOrbLifetime { lifetime = 0.01f }), (Vector2)player.position);
+        Host.Step(Program.FrameTime);
+        Assert.Equal(30, xp.TotalXP);
+        for (int i = 0; i < 3; i++)
+            orbs.SpawnOrb(Orb, new Vector2(20f + i, 0f));
+        Assert.Equal(3, Object.FindObjectsOfType<XpOrbView>().Length);
     }
 
     [Fact]
@@ -192,6 +200,34 @@ public class RulesProgressTests
         Assert.Equal(1, spawns);
         Assert.Equal(1, deaths);
         Assert.Equal(1, warnings);
+    }
+
+    [Fact]
+    public void CameraShake_AHitDuringAShakeStillSettlesTheCameraAtRest()
+    {
+        Fresh.World();
+        var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        camera.transform.position = new Vector3(0f, 0f, -10f);
+        var shake = camera.gameObject.AddComponent<CameraShakeController>();
+
+        shake.Shake();
+        Fresh.Run(0.1f);
+        shake.Shake();
+        Fresh.Run(0.5f);
+        Assert.Equal(new Vector3(0f, 0f, -10f), camera.transform.position);
+    }
+
+    [Fact]
+    public void FishingTwitch_ANewTwitchStopsTheOneStillPlaying()
+    {
+        Fresh.World();
+        var rod = new GameObject("Rod").AddComponent<FishingRodTwitch>();
+        rod.FishingTwitch(new Vector3(10f, 0f, 0f));
+        Fresh.Run(0.1f);
+        var target = rod.transform.position + Vector3.up * 2f;
+        rod.FishingTwitch(target, 0.05f);
+        Fresh.Run(0.5f);
+        Assert.Equal(target, rod.transform.position);
     }
 
     [Theory]

@@ -38,8 +38,11 @@ namespace DG.Tweening
 
         public bool IsActive() => active;
 
-        public void Kill()
+        /// <summary>Stops the tween; with <paramref name="complete"/> it first jumps to its end.</summary>
+        public void Kill(bool complete = false)
         {
+            if (complete && active && loops >= 0)
+                Goto(FullDuration);
             active = false;
         }
 
