@@ -88,8 +88,8 @@ public class DualShotEffect : IWeaponModifier, IMutatorEffect
             float t = _config.extraProjectiles == 1 ? 0.5f : (float)i / (_config.extraProjectiles - 1);
             float angleOffset = Mathf.Lerp(-halfAngle, halfAngle, t);
 
-            // Избегаем спавна в одном направлении при чётном количестве
-            if (Mathf.Abs(angleOffset - 0f) < 1f) angleOffset = halfAngle;
+            // Единственная доп. пуля не летит по линии исходной, а уходит на +half
+            if (_config.extraProjectiles == 1 && Mathf.Abs(angleOffset - 0f) < 1f) angleOffset = halfAngle;
 
             Vector2 dir = Quaternion.Euler(0, 0, angleOffset) * baseDir;
             // The last argument marks the extra shots, and the IsFromEffect check above relies on

@@ -28,6 +28,8 @@ public class MutatorCardAnimation : MonoBehaviour
     public void InitializeWithFall(Vector3 targetPosition, float delay = 0f)
     {
         _targetPosition = targetPosition;
+        // Added at run time, the component has no serialized card: it moves its own RectTransform.
+        if (cardTransform == null) cardTransform = GetComponent<RectTransform>();
         
         // Начальная позиция - далеко под целевой точкой
         Vector3 startPosition = targetPosition + Vector3.down * 1500f;

@@ -21,9 +21,9 @@ public class ShieldOrb : MonoBehaviour, IDamageable
 
         // Коллайдер для защиты
         _collider = gameObject.AddComponent<CircleCollider2D>();
-        // Radius is in local units and localScale is also shieldSize, so the world radius is
-        // shieldSize squared over 2; for example shieldSize 2 gives a world radius of 2.
-        _collider.radius = config.shieldSize * 0.5f;
+        // Radius is in local units and localScale is shieldSize, so the world radius is
+        // shieldSize over 2; for example shieldSize 2 gives a world radius of 1.
+        _collider.radius = 0.5f;
         _collider.isTrigger = true;
 
         // Визуал
@@ -51,7 +51,7 @@ public class ShieldOrb : MonoBehaviour, IDamageable
 
     /// <summary>
     /// Builds a 32x32 filled disc with radius 14, leaving a 2 pixel transparent border; the pivot
-    /// sits at the centre.
+    /// sits at the centre. At 32 pixels per unit it spans one local unit, like the collider.
     /// </summary>
     private Sprite CreateCircleSprite()
     {
@@ -72,7 +72,7 @@ public class ShieldOrb : MonoBehaviour, IDamageable
         texture.Apply();
         return Sprite.Create(texture,
             new Rect(0, 0, 32, 32),
-            Vector2.one * 0.5f);
+            Vector2.one * 0.5f, 32f);
     }
 
     private void OnTriggerEnter2D(Collider2D other)

@@ -84,4 +84,12 @@ public class ShieldVisualizer : MonoBehaviour
     public void OnShieldLost()
     {
     }
+
+    private void OnDestroy()
+    {
+        // Each orb's material was made at run time, so it goes with the visualizer.
+        if (_shieldOrbs == null) return;
+        foreach (var orb in _shieldOrbs)
+            if (orb != null) Destroy(orb.GetComponent<MeshRenderer>().sharedMaterial);
+    }
 }

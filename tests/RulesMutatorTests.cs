@@ -74,6 +74,15 @@ public class RulesMutatorTests
     }
 
     [Fact]
+    public void DualShot_ThreeExtraShotsSpreadFromMinusHalfThroughZeroToPlusHalf()
+    {
+        Object.FindObjectOfType<MutatorSystem>().ApplyMutator(Rig.Entity(new TagMutatorDualShot { extraProjectiles = 3, spreadAngle = 30f, damageMultiplier = 1f }));
+        var shots = Fire();
+        var original = Assert.Single(shots, s => !s.IsFromEffect);
+        Angles(original.Direction, shots.Where(s => s.IsFromEffect), -15f, 0f, 15f);
+    }
+
+    [Fact]
     public void Homing_TurnsTheShotsTowardTheNearestEnemy()
     {
         var enemy = Rig.Enemy("Chaser", new Vector2(3f, 3f));
@@ -145,6 +154,31 @@ public class RulesMutatorTests
         Assert.True(orbs[1].IsAlive);
         Assert.True(playerBullet.IsActive);
         Assert.Equal(100f, _ship.State.Hp.Value);
+
+        // The hit area is the orb's size across (0.8), as drawn.
+        var orb = (Vector2)orbs[1].transform.position;
+        Assert.Contains(orbs[1].GetComponent<Collider2D>(), Physics2D.OverlapCircleAll(orb + Vector2.right * 0.38f, 0.001f));
+        Assert.DoesNotContain(orbs[1].GetComponent<Collider2D>(), Physics2D.OverlapCircleAll(orb + Vector2.right * 0.42f, 0.001f));
+    }
+
+    [Fact]
+    public void ChoiceUI_DropsEachCardFromBelowItsSlot()
+    {
+        var prefab = Rig.Prefab("Card");
+        prefab.AddComponent<RectTransform>();
+        var card = prefab.AddComponent<MutatorChoiceCard>()
+            .With("titleText", prefab.AddComponent<TMPro.TextMeshProUGUI>())
+            .With("descriptionText", new GameObject("Description").AddComponent<TMPro.TextMeshProUGUI>())
+            .With("button", prefab.AddComponent<UnityEngine.UI.Button>());
+        var ui = new GameObject("MutatorChoiceUI");
+        ui.SetActive(false);
+        ui.AddComponent<MutatorChoiceUI>().With("cardPrefab", card).With("cardContainer", ui.transform);
+        ui.SetActive(true);
+
+        Object.FindObjectOfType<PlayerXp>().AddXP(20);
+        Fresh.Run(0.1f);
+        var cards = ui.GetComponentsInChildren<MutatorCardAnimation>().Select(c => ((RectTransform)c.transform).anchoredPosition).ToArray();
+        Assert.Equal(new[] { new Vector2(-150f, -1600f), new Vector2(0f, -1600f), new Vector2(150f, -1600f) }, cards);
     }
 
     [Fact]
