@@ -40,8 +40,8 @@ public class MutatorCardAnimation : MonoBehaviour
         // Настраиваем веревку
         SetupRope();
         
-        // Создаем анимацию
-        _animationSequence = DOTween.Sequence()
+        // Создаем анимацию; cards show while a level-up pauses game time, so they run on unscaled time
+        _animationSequence = DOTween.Sequence().SetUpdate(true)
             .AppendInterval(delay)
             .Append(
                 cardTransform.DOAnchorPos(targetPosition, fallDuration)
@@ -112,7 +112,7 @@ public class MutatorCardAnimation : MonoBehaviour
         // Exit is measured from the target, not the current position, so a card clicked mid-fall
         // still ends 1500 units above its slot.
         Vector3 exitPosition = _targetPosition + Vector3.up * 1500f;
-        Sequence exitSequence = DOTween.Sequence()
+        Sequence exitSequence = DOTween.Sequence().SetUpdate(true)
             .Append(cardTransform.DOAnchorPos(exitPosition, 0.5f)
                 .SetEase(Ease.InBack))
             .AppendCallback(() => onComplete?.Invoke());

@@ -162,7 +162,7 @@ public class RulesMutatorTests
     }
 
     [Fact]
-    public void ChoiceUI_DropsEachCardFromBelowItsSlot()
+    public void ChoiceUI_DropsEachCardIntoItsSlotWhilePaused_AClickedOneFliesOffAndIsChosen()
     {
         var prefab = Rig.Prefab("Card");
         prefab.AddComponent<RectTransform>();
@@ -176,9 +176,16 @@ public class RulesMutatorTests
         ui.SetActive(true);
 
         Object.FindObjectOfType<PlayerXp>().AddXP(20);
-        Fresh.Run(0.1f);
         var cards = ui.GetComponentsInChildren<MutatorCardAnimation>().Select(c => ((RectTransform)c.transform).anchoredPosition).ToArray();
         Assert.Equal(new[] { new Vector2(-150f, -1600f), new Vector2(0f, -1600f), new Vector2(150f, -1600f) }, cards);
+
+        Fresh.Run(1.5f);
+        var shown = ui.GetComponentsInChildren<MutatorChoiceCard>();
+        Assert.Equal(new Vector2(0f, -100f), ((RectTransform)shown[1].transform).anchoredPosition);
+        shown[1].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Fresh.Run(1f);
+        Assert.Single(MutatorPicker.Instance.AcquiredMutators);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     [Fact]
