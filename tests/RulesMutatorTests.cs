@@ -164,15 +164,9 @@ public class RulesMutatorTests
     [Fact]
     public void ChoiceUI_DropsEachCardIntoItsSlotWhilePaused_AClickedOneFliesOffAndIsChosen()
     {
-        var prefab = Rig.Prefab("Card");
-        prefab.AddComponent<RectTransform>();
-        var card = prefab.AddComponent<MutatorChoiceCard>()
-            .With("titleText", prefab.AddComponent<TMPro.TextMeshProUGUI>())
-            .With("descriptionText", new GameObject("Description").AddComponent<TMPro.TextMeshProUGUI>())
-            .With("button", prefab.AddComponent<UnityEngine.UI.Button>());
         var ui = new GameObject("MutatorChoiceUI");
         ui.SetActive(false);
-        ui.AddComponent<MutatorChoiceUI>().With("cardPrefab", card).With("cardContainer", ui.transform);
+        ui.AddComponent<MutatorChoiceUI>().With("cardPrefab", Scenes.CardPrefab()).With("cardContainer", ui.transform);
         ui.SetActive(true);
 
         Object.FindObjectOfType<PlayerXp>().AddXP(20);
