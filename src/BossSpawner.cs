@@ -86,10 +86,10 @@ public class BossSpawner : MonoBehaviour
     /// Must run before BossTimer fires OnBossSpawn, because SpawnBoss reads player and the tutorial
     /// flag set here.
     /// </summary>
-    public void Init(Transform playerPos, bool isTutorial = false,
+    public void Init(Transform playerTransform, bool isTutorial = false,
         PlayerController playerController = null, ShipView playerView = null)
     {
-        player = playerPos;
+        player = playerTransform;
         _isTutorial = isTutorial;
 
         _playerController = playerController;

@@ -12,7 +12,7 @@ public class BossTimerUI : MonoBehaviour
     [Header("UI References")]
     [SerializeField] private TMP_Text timerText;
     [SerializeField] private Image progressFill;
-    [SerializeField] private RectTransform prgoressBarParent;
+    [SerializeField] private RectTransform progressBarParent;
     [SerializeField] private RectTransform leftImage;
     [SerializeField] private RectTransform rightImage;
     
@@ -44,7 +44,7 @@ public class BossTimerUI : MonoBehaviour
         // Сохраняем исходную позицию
         originalLeftPos = leftImage.localPosition;
         originalRightPos = rightImage.localPosition;
-        originalScale = prgoressBarParent.localScale;
+        originalScale = progressBarParent.localScale;
         
         _timer.TimeRemainingProp
             .Subscribe(UpdateTime)
@@ -85,7 +85,7 @@ public class BossTimerUI : MonoBehaviour
             .SetEase(Ease.Linear);
         
         // With the default 1.5 multiplier the bar grows to 1.5 times its saved scale.
-        prgoressBarParent.DOScale(originalScale * progressBarScaleMultiplier, progressBarScaleDuration)
+        progressBarParent.DOScale(originalScale * progressBarScaleMultiplier, progressBarScaleDuration)
             .SetEase(Ease.OutBack);
         
         if (progressFill != null)
@@ -107,7 +107,7 @@ public class BossTimerUI : MonoBehaviour
     {
         timerText.DOKill();
         // Killing here freezes the bar and images wherever the warning tweens had reached.
-        prgoressBarParent.DOKill();
+        progressBarParent.DOKill();
         if (progressFill != null)
             progressFill.DOKill();
         leftImage.DOKill();

@@ -59,9 +59,9 @@ public class EnemySpawner : MonoBehaviour
     /// Any running scenario is stopped first, so calling this twice never runs two spawn loops at
     /// once.
     /// </summary>
-    public void StartSpawning(Transform playerPos)
+    public void StartSpawning(Transform playerTransform)
     {
-        player = playerPos;
+        player = playerTransform;
         if (_spawnCoroutine != null)
             StopCoroutine(_spawnCoroutine);
         _spawnCoroutine = StartCoroutine(SpawnScenario());

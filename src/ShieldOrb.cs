@@ -85,10 +85,10 @@ public class ShieldOrb : MonoBehaviour, IDamageable
         {
             // HitsEnemies marks a bullet fired by the player; its inverse marks enemy bullets.
             bool bulletIsFromPlayer = bullet.State.HitsEnemies;
-            bool bulletIsPlayer = !bullet.State.HitsEnemies;
+            bool bulletIsFromEnemy = !bullet.State.HitsEnemies;
 
             // ✅ Проверяем что это враждебная пуля
-            if ((_isPlayerShield && bulletIsPlayer) || (!_isPlayerShield && bulletIsFromPlayer))
+            if ((_isPlayerShield && bulletIsFromEnemy) || (!_isPlayerShield && bulletIsFromPlayer))
             {
                 TakeDamage(bullet.State.Damage);
                 // Hostile bullets are despawned on contact, so the orb blocks them.
