@@ -97,7 +97,7 @@ public class BossVictoryCutscene : MonoBehaviour
         }
 
         _sequence.Append(
-            playerView.transform.DOMove((Vector3)center, flyToCenterDuration).SetEase(Ease.InOutSine));
+            playerView.transform.DOMove(center, flyToCenterDuration).SetEase(Ease.InOutSine));
 
         _sequence.Join(
             playerView.transform.DORotate(targetRotation.eulerAngles, flyToCenterDuration).SetEase(Ease.InOutSine));

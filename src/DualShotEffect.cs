@@ -89,7 +89,7 @@ public class DualShotEffect : IWeaponModifier, IMutatorEffect
             float angleOffset = Mathf.Lerp(-halfAngle, halfAngle, t);
 
             // Единственная доп. пуля не летит по линии исходной, а уходит на +half
-            if (_config.extraProjectiles == 1 && Mathf.Abs(angleOffset - 0f) < 1f) angleOffset = halfAngle;
+            if (_config.extraProjectiles == 1 && Mathf.Abs(angleOffset) < 1f) angleOffset = halfAngle;
 
             Vector2 dir = Quaternion.Euler(0, 0, angleOffset) * baseDir;
             // The last argument marks the extra shots, and the IsFromEffect check above relies on

@@ -17,8 +17,7 @@ public class InkCloudEffect : ITriggerEffect, IMutatorEffect
     public void Initialize(MutatorContext context)
     {
         _context = context;
-        TagMutatorInkCloud config = context.Owner.model.Get<TagMutatorInkCloud>();
-        _config = config;
+        _config = context.Owner.model.Get<TagMutatorInkCloud>();
         _lastPosition = context.Transform.position;
     }
 

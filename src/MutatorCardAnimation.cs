@@ -112,7 +112,7 @@ public class MutatorCardAnimation : MonoBehaviour
         // Exit is measured from the target, not the current position, so a card clicked mid-fall
         // still ends 1500 units above its slot.
         Vector3 exitPosition = _targetPosition + Vector3.up * 1500f;
-        Sequence exitSequence = DOTween.Sequence().SetUpdate(true)
+        DOTween.Sequence().SetUpdate(true)
             .Append(cardTransform.DOAnchorPos(exitPosition, 0.5f)
                 .SetEase(Ease.InBack))
             .AppendCallback(() => onComplete?.Invoke());

@@ -64,7 +64,6 @@ public class MutatorPickerUI : MonoBehaviour
             if (card != null)
                 card.SetInteractable(false);
 
-        var card_selected = _cards[index];
         // Вызываем выбор
         MutatorPicker.Instance.ChooseMutator(index);
 

@@ -22,7 +22,7 @@ namespace Core.Base
         {
             foreach (CompositeStateEntity c in this.components)
             {
-                T? t = c as T;
+                T t = c as T;
                 if (t != null)
                 {
                     return t;

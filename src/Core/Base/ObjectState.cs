@@ -23,9 +23,7 @@ namespace Core.Base
 
         public bool Is<T>() where T : EntityComponentDefinition, new()
         {
-            T c;
-
-            return this.Is<T>(out c);
+            return this.Is<T>(out _);
         }
 
         public bool Is<T>(out T t) where T : EntityComponentDefinition, new()
