@@ -22,10 +22,10 @@ public class FloatingObject : MonoBehaviour
 	{
 		_startPos = transform.position;
 		_targetPos = targetPos;
-		// Speed is floored at 0.1 to keep the duration below finite.
+		// Speed is floored at 0.1 to keep the duration finite.
 		_speed = Mathf.Max(speed, 0.1f);
 		_verticalAmplitude = verticalAmplitude;
-		// Frequency is floored at 0.1 so halfPeriod stays at most 10 seconds.
+		// Frequency is floored at 0.1 so the period stays at most 10 seconds.
 		_verticalFrequency = Mathf.Max(verticalFrequency, 0.1f);
 		Debug.Log($"[FloatingObject] Старт: {_startPos} → Цель: {_targetPos}, Скорость: {_speed}");
 		StartMovement();
@@ -52,16 +52,16 @@ public class FloatingObject : MonoBehaviour
 		// Вертикальная плавучесть (Yo-yo)
 		if (_verticalAmplitude > 0.01f)
 		{
-			// Each Y move takes halfPeriod/2, so one up-down cycle lasts 1/frequency, e.g.
+			// Each Y move takes period/2, so one up-down cycle lasts 1/frequency, e.g.
 			// frequency 0.5 gives a 2-second cycle.
-			float halfPeriod = 1f / _verticalFrequency;
+			float period = 1f / _verticalFrequency;
 			Vector3 currentPos = transform.position;
 
 			// These DOMoveY tweens run alongside the horizontal DOMove on the same transform and
 			// overwrite Y around the recorded start height.
 			_floatSequence = DOTween.Sequence()
-				.Append(transform.DOMoveY(currentPos.y + _verticalAmplitude, halfPeriod * 0.5f).SetEase(Ease.InOutSine))
-				.Append(transform.DOMoveY(currentPos.y - _verticalAmplitude, halfPeriod * 0.5f).SetEase(Ease.InOutSine))
+				.Append(transform.DOMoveY(currentPos.y + _verticalAmplitude, period * 0.5f).SetEase(Ease.InOutSine))
+				.Append(transform.DOMoveY(currentPos.y - _verticalAmplitude, period * 0.5f).SetEase(Ease.InOutSine))
 				.SetLoops(-1)
 				.SetUpdate(UpdateType.Normal, true);
 		}

@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public interface IAIAction
 {
+    void Initialize(AIContext context);
+    void Update(AIContext context);
     /// <summary>
     /// OnDeath gets no context, so keep what it needs from earlier calls.
     /// </summary>
-    void Initialize(AIContext context);
-    void Update(AIContext context);
     void OnDeath();
 }

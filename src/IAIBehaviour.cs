@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public interface IAIBehaviour
 {
+    int Priority { get; }
+    bool CanExecute(AIContext context);
     /// <summary>
     /// Execute yields a direction paired with the speed to move at along it.
     /// </summary>
-    int Priority { get; }
-    bool CanExecute(AIContext context);
     (Vector2 direction, float speed) Execute(AIContext context);
 }
