@@ -1,5 +1,6 @@
 using UnityEngine;
 using Core.Factories;
+using Constants;
 
 /// <summary>
 /// Each create builds a new ShipState except Restore, which reuses the given state with a fresh
@@ -8,7 +9,7 @@ using Core.Factories;
 public class ShipFactories : ViewFactoryBase<ShipView>
 {
     private const string PlayerShip = "CMS/Entities/Player/PlayerShrimp";
-    protected override string PrefabPath => "CMS/View/ShipView";
+    protected override string PrefabPath => Models.ShipView;
 
     /// <summary>
     /// Without an id this always builds the player ship model.
